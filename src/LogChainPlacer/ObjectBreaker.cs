@@ -1,0 +1,56 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Collider))]
+public class ObjectBreaker : MonoBehaviour
+{
+	const string COLLIDERTAG = "Tree";
+
+
+	public Button winchButtonClose;
+
+	private void OnTriggerEnter(Collider other)
+	{
+		if (other.tag == COLLIDERTAG)
+		{
+			Rigidbody rb = other.gameObject.GetComponent<Rigidbody>();
+			if(rb != null)
+				return;
+
+			other.gameObject.GetComponent<Collider>().enabled = true;
+
+			int sibling = other.gameObject.transform.GetSiblingIndex();
+			for (int i = 0; i < other.gameObject.transform.parent.GetChildCount(); i++)
+			{
+				if (sibling == i)
+					continue;
+				
+				Transform obj = other.gameObject.transform.parent.GetChild(i);
+				obj.SetParent(other.gameObject.transform);
+			}
+
+			rb = other.gameObject.AddComponent<Rigidbody>();
+			rb.mass = 2000;
+
+			winchButtonClose.onClick.Invoke();
+			GameManager.instance.treeBreak.Play();
+
+			StartCoroutine(Destroy(rb,other.gameObject.GetComponent<Collider>()));
+
+		}
+	}
+
+	IEnumerator Destroy(Rigidbody rb, Collider col)
+	{
+		yield return new WaitForSeconds(5);
+		Destroy(rb);
+		Destroy(col);
+	}
+
+	private void OnTriggerExit(Collider other)
+	{
+		
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class LoseTrigger : MonoBehaviour {
+
+	private void OnTriggerEnter(Collider other) {		
+		if (other.tag =="Player") {
+			GameManager.instance.GameOver ();
+		}
+	}
+}

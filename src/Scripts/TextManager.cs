@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TextManager : MonoBehaviour
+{
+
+    [SerializeField]
+    GameObject textObject;
+
+    Text textMessage;
+
+    // Use this for initialization
+    void Start()
+    {
+        textMessage = textObject.GetComponentInChildren<Text>();
+    }
+
+    public void ShowText(string text)
+    {
+        if (string.IsNullOrEmpty(text) || textObject == null)
+        {
+            return;
+        }
+
+        textObject.SetActive(true);
+        textObject.GetComponentInChildren<Text>().text = text;
+    }
+}
