@@ -23,7 +23,7 @@ public class CarInteraction : MonoBehaviour
 	IEnumerator Highlight()
 	{
 		yield return null;
-		if(PlayerData.GameRegime == GameRegimeType.Career)
+		if(PlayerData.GameRegime == GameRegime.Mission)
         {
 			var highlight = transform.Find("Highlight").gameObject;
 			var trHighlight = highlight.transform;

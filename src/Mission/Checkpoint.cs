@@ -12,12 +12,12 @@ public class Checkpoint : MonoBehaviour
 		if(other.tag == "Player" && !reached)
 		{
 			reached = true;
-			GameManager.instance.taskController.SetNewTarget(newTarget);
 			if (newTarget == null)
 			{
 				GameManager.instance.taskController.arrow.gameObject.SetActive(false);
 				return;
 			}
+			GameManager.instance.taskController.SetNewTarget(newTarget);
 			newTarget.gameObject.SetActive(true);
 			gameObject.SetActive(false);
 		}

@@ -664,7 +664,7 @@ public class TaskController : MonoBehaviour {
 			Correct_zone = false;
 		}
 
-		if (PlayerData.missionLevel == 1 && PlayerData.tutorialCompleted == 0 && PlayerData.GameRegime == GameRegime.Career)
+		if (PlayerData.missionLevel == 1 && PlayerData.tutorialCompleted == 0 && PlayerData.GameRegime == GameRegime.Mission)
 		{
 			PlayerData.TutorialComplitedEvent += () => { textManagerCareerRegime.ShowText(currentTask.description.Replace("\\n", "\n")); };
 		}

@@ -1,0 +1,14 @@
+public enum FieldState
+{
+    Raw,
+    Plowed,
+    Fertilized,
+    Seeded,
+    Wet,
+    ReadyToBeHarvested
+}
+
+public enum Agriculture
+{
+    Wheat
+}

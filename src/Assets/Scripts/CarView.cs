@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CarView : MonoBehaviour
+{
+    public CarType type;
+    public GameObject view;
+}

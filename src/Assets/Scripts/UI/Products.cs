@@ -1,0 +1,6 @@
+public enum Products
+{
+    Seeds,
+    Fertilizer,
+    Sugar
+}

@@ -1,0 +1,6 @@
+public enum GameRegime
+{
+    ModeSelect,
+    Mission,
+    Free
+}
