@@ -530,8 +530,10 @@ public static class GameScene
         }).ToArray();
         tasks[0].position = home;
         tasks[0].radius = 10;
-        tasks[0].setObjectsActiveForTask = new ObjectSet { objects = new[] { checkpoints } };
         tasks[0].setObjectsInactiveForTask = new ObjectSet { objects = new[] { GameObject.Find("Worker") } };
+        tasks[14].position = checkpoints.transform.Find("Checkpoint1");
+        tasks[14].radius = 10;
+        tasks[14].setObjectsActiveForTask = new ObjectSet { objects = new[] { checkpoints } };
         tasks[6].startPosition = Make("HarvestStart", null, 10, 90).transform;
         gm.taskController.tasks = tasks;
 

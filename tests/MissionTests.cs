@@ -32,7 +32,6 @@ public class MissionTests : GameTest
         Assert.Equal(10f, taskController.GetComponent<SphereCollider>().radius);
         Assert.Equal(Find("Home").transform.position, taskController.transform.position);
         Assert.True(Active("Arrow"));
-        Assert.True(Active("Checkpoints"));
         Assert.False(Active("Worker"));
         Assert.Equal(TraktorInstrumentType.Seeder, GameManager.instance.fieldsController.currentInstrument.type);
 
