@@ -238,7 +238,7 @@ public static class GameScene
         var person = Make("PlayerPerson", null, 0, -20, false);
         gm.playerPerson = person.transform;
         var playerCanvas = Make("PlayerCanvas", canvas, active: false);
-        var area = Make("JoystickArea", playerCanvas.transform);
+        var area = Make("JoystickArea", playerCanvas.transform, 100);
         Add<Image>(Make("Back", area.transform));
         var knob = Make("Knob", area.transform);
         var knobImage = Add<Image>(knob);
@@ -439,9 +439,9 @@ public static class GameScene
         var winary = Make("Winary", null, 420, 0);
         Trigger(winary);
         var w = Add<Winary>(winary);
-        w.grapeBoxSpawner = Spawner("GrapeBoxes", winary.transform, Make("GrapeBox", prefabs.transform, active: false), 9);
-        w.sugarBoxSpawner = Spawner("SugarBoxes", winary.transform, Make("SugarBox", prefabs.transform, active: false), 9);
-        Add<ObjectLimiter>(w.grapeBoxSpawner.gameObject).limitedScript = w.grapeBoxSpawner;
+        w.grapeBoxSpawner = Spawner("GrapeStore", winary.transform, Make("GrapeBox", prefabs.transform, active: false), 9);
+        w.sugarBoxSpawner = Spawner("SugarStore", winary.transform, Make("SugarBox", prefabs.transform, active: false), 9);
+        Add<ObjectLimiter>(Make("BoxLimiter", winary.transform)).limitedScript = w.grapeBoxSpawner;
 
         BuildWorker();
     }

@@ -149,7 +149,7 @@ public class ServiceTests : GameTest
 
         var winary = Get<Winary>("Winary");
         Assert.Equal(1, winary.grapeBoxSpawner.countCurrent);
-        Assert.Equal(1, winary.grapeBoxSpawner.listObj().Count(b => b.activeSelf));
+        Assert.Equal(1, Find("GrapeStore/Stack").GetComponentsInChildren<Transform>().Count(b => b.gameObject.activeSelf && b.name.StartsWith("GrapeBox")));
         Assert.Equal(0, Container.ContainerCapacity);
         Assert.False(Active("Grape0"));
         Run("wait 2");
@@ -247,13 +247,5 @@ public class ServiceTests : GameTest
         Assert.False(Active("WorkerDialog"));
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(0, GameManager.instance.taskController.WorkerHired);
-    }
-}
-
-static class SpawnerExtensions
-{
-    public static System.Collections.Generic.List<GameObject> listObj(this BoxSpawner spawner)
-    {
-        return ((ILimitedObject)spawner).listObj;
     }
 }
