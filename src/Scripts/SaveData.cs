@@ -273,14 +273,11 @@ public class PlayerData : MonoBehaviour
                 CargoContainer container = FindObjectOfType<CargoContainer>();
                 wineryInfo.wineBottles = container.Wine;
             }
-            else
+            if (PlayerData.instance != null)
             {
-                if (PlayerData.instance != null)
-                {
-                    data.sugarInTrailer = sugarBought;
-                    data.fertilizerInTrailer = fertilizerBought;
-                    data.wineryInfo = wineryInfo;
-                }
+                data.sugarInTrailer = sugarBought;
+                data.fertilizerInTrailer = fertilizerBought;
+                data.wineryInfo = wineryInfo;
             }
             PlayerCar currentCar = GetCurrentCar();
             if (currentCar != null)
@@ -295,8 +292,8 @@ public class PlayerData : MonoBehaviour
             }
             if (carPositions != null && carPositions.Length > 0)
             {
-                data.carPositions = new Vector3Serializer[GameManager.instance.cars.Length];
-                data.carRotations = new QuaternionSerializer[GameManager.instance.cars.Length];
+                data.carPositions = new Vector3Serializer[playerCars.Length];
+                data.carRotations = new QuaternionSerializer[playerCars.Length];
                 for (int i = 0; i < playerCars.Length; i++)
                 {
                     if (SceneManager.GetActiveScene().name == "game" && GameRegime == GameRegime.Free)
@@ -338,6 +335,11 @@ public class PlayerData : MonoBehaviour
                 currentCar = data.currentCar;
                 playerTrailers = data.trailers;
                 fieldInfos = data.fields;
+                sugarBought = data.sugarInTrailer;
+                fertilizerBought = data.fertilizerInTrailer;
+                wineryInfo = data.wineryInfo;
+                carPositions = data.carPositions;
+                carRotations = data.carRotations;
                 PlayerCar car = GetCurrentCar();
                 if (car != null)
                 {
