@@ -7,7 +7,7 @@ namespace UnityStandardAssets.CrossPlatformInput
 {
     public class Joystick : MonoBehaviour, IPointerUpHandler, IDragHandler
     {
-        public int MovementRange = 100;
+        const int MovementRange = 100;
         Vector3 startPosition;
 
         public void Start()

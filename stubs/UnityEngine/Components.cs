@@ -12,20 +12,14 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
     }
 
-    public class BoxCollider : Collider
-    {
-        public Vector3 size = Vector3.one;
-    }
+    public class BoxCollider : Collider { }
 
     public class SphereCollider : Collider
     {
         public float radius = 0.5f;
     }
-
-    public class MeshCollider : Collider { }
 
     public class Collision
     {
@@ -47,7 +41,6 @@ namespace UnityEngine
         public float mass = 1f;
         public float drag;
         public float angularDrag = 0.05f;
-        public Vector3 velocity;
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
     }
@@ -80,11 +73,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip oneShot) { }
     }
 
     public class Sprite : Object { }
@@ -101,7 +92,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class LineRenderer : Renderer
@@ -115,10 +105,7 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
     }
-
-    public class Light : Behaviour { }
 
     public class Camera : Behaviour
     {

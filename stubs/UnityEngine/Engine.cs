@@ -199,8 +199,7 @@ namespace UnityEngine
         internal static Component AddComponent(GameObject go, Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var needed in new[] { req.m_Type0, req.m_Type1 })
-                    if (needed != null && !needed.IsAbstract && go.GetComponent(needed) == null) AddComponent(go, needed);
+                if (!req.m_Type0.IsAbstract && go.GetComponent(req.m_Type0) == null) AddComponent(go, req.m_Type0);
             return Attach(go, type);
         }
 
@@ -358,11 +357,10 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var copy = new GameObject(source.name) { tag = source.tag };
             copy.active = source.active;
             copy.transform.localPosition = source.transform.localPosition;
             copy.transform.localRotation = source.transform.localRotation;
-            copy.transform.localScale = source.transform.localScale;
             if (parent != null)
             {
                 copy.transform.parentTransform = parent;

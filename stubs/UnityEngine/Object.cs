@@ -34,7 +34,6 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object obj) { Engine.RootOf(obj).dontDestroy = true; }
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original); }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static Object FindObjectOfType(Type type) { return Engine.FindAll(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindAll(typeof(T)).Cast<T>().ToArray(); }
     }
 
@@ -44,8 +43,6 @@ namespace UnityEngine
         internal bool active = true;
         internal bool dontDestroy;
         string objectTag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -57,7 +54,6 @@ namespace UnityEngine
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
         public string tag { get { return objectTag; } set { objectTag = value; } }
-        public int layer { get; set; }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
@@ -115,11 +111,9 @@ namespace UnityEngine
 
         public bool CompareTag(string t) { return gameObject.CompareTag(t); }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = true) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = true) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -136,8 +130,6 @@ namespace UnityEngine
                 Engine.RefreshActivation(gameObject);
             }
         }
-
-        public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -157,7 +149,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public sealed class Coroutine

@@ -1,20 +1,16 @@
 // Stand-in for Unity's Transform: the hierarchy, and world and local placement through the parent chain.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition = Vector3.zero;
         public Quaternion localRotation = Quaternion.identity;
-        public Vector3 localScale = Vector3.one;
 
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
@@ -33,10 +29,7 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
@@ -84,18 +77,11 @@ namespace UnityEngine
             if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir);
         }
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.World ? translation : rotation * translation;
-        }
-
         public void Translate(float x, float y, float z, Transform relativeTo)
         {
             var t = new Vector3(x, y, z);
             position += relativeTo == null ? t : relativeTo.rotation * t;
         }
-
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         internal IEnumerable<Transform> Subtree()
         {

@@ -50,7 +50,6 @@ namespace UnityEngine.EventSystems
 
     public interface IEventSystemHandler { }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 }
@@ -71,7 +70,6 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public Sprite overrideSprite;
-        public float fillAmount = 1f;
     }
 
     public class Selectable : Behaviour
