@@ -238,7 +238,7 @@ public class ServiceTests : GameTest
     {
         StartMission(ItemType.WorkerHired);
         PlayerData.Gold = 50;
-        Run("enter Worker");
+        Run("enter Worker/TriggerPart");
         var screen = Show();
         Assert.Contains("[Canvas/WorkerDialog/Accept] cannot be tapped", screen);
         Assert.Contains("Canvas/WorkerDialog/NotEnoughMoney: Not enough money", screen);

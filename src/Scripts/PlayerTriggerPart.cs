@@ -9,7 +9,7 @@ public class PlayerTriggerPart : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        if (other.tag == playerTag && playerTrigger != null)
+        if (other.tag == playerTag)
         {
             playerTrigger.PlayerEnteredTrigger();
         }
@@ -17,7 +17,7 @@ public class PlayerTriggerPart : MonoBehaviour
 
     void OnTriggerExit(Collider other)
     {
-        if (other.tag == playerTag && playerTrigger != null)
+        if (other.tag == playerTag)
         {
             playerTrigger.PlayerExitedTrigger();
         }

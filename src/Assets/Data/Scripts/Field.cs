@@ -54,12 +54,12 @@ public class Field : MonoBehaviour
     // in free ride the field is as the player left it
     void LoadSavedCells()
     {
-        if (PlayerData.GameRegime != GameRegime.Free || PlayerData.instance == null || PlayerData.instance.fieldInfos == null)
+        if (PlayerData.GameRegime != GameRegime.Free)
         {
             return;
         }
         var saved = PlayerData.instance.fieldInfos.FirstOrDefault(i => i.fieldName == fieldInfo.fieldName);
-        if (saved == null || saved.cells == null || saved.cells.GetLength(0) != rows || saved.cells.GetLength(1) != columns)
+        if (saved == null)
         {
             return;
         }
