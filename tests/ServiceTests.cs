@@ -234,6 +234,22 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
+    public void A_worker_harvesting_the_crop_earns_250()
+    {
+        Start(GameRegime.Free);
+        Run("wait 1");
+        GameManager.instance.fieldsController.SetAllCellsTo(FieldState.ReadyToBeHarvested);
+        Run("enter Worker");
+        Assert.Contains("Canvas/WorkerDialog/Text1: Harvest the crop ", Show());
+
+        Run("click Accept", "wait 11.1");
+        Assert.Equal(650, PlayerData.Gold);
+        Assert.True(Active("WorkerHarvestFinished"));
+        Assert.Equal(16, GameManager.instance.fieldsController.farmFields[0].HarvestedCells);
+        Assert.All(GameManager.instance.fieldsController.farmFields[0].fieldInfo.cells.Cast<FieldCellInfo>(), c => Assert.Equal(FieldState.Raw, c.state));
+    }
+
+    [Fact]
     public void The_worker_cannot_be_hired_without_the_gold_and_deny_closes_the_dialog()
     {
         StartMission(ItemType.WorkerHired);
