@@ -1,5 +1,4 @@
 // The menu's part: a fresh world, scene "menu" with a PlayerData, the player's choices, then scene "game".
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
