@@ -96,7 +96,8 @@ public class Commands
                 else output.WriteLine("Usage: slide SLIDER VALUE");
                 break;
             case "drag":
-                Drag(target, args);
+                if (target.activeInHierarchy) Drag(target, args);
+                else output.WriteLine(target.name + " cannot be dragged");
                 break;
             case "send":
                 if (args.Length == 0) output.WriteLine("Usage: send NAME METHOD [ARG]");
@@ -143,13 +144,24 @@ public class Commands
         var objects = Engine.AllObjects.Where(o => o.activeInHierarchy).ToList();
         foreach (var text in objects.SelectMany(o => o.GetComponents<Text>()).Where(t => t.enabled))
             output.WriteLine(PathOf(text.transform) + ": " + text.text.Replace("\n", " "));
+        foreach (var text in objects.SelectMany(o => o.GetComponents<TextMesh>()).Where(t => t.GetComponent<Renderer>() != null && t.GetComponent<Renderer>().enabled))
+            output.WriteLine(PathOf(text.transform) + ": " + text.text.Replace("\n", " "));
         foreach (var button in objects.SelectMany(o => o.GetComponents<Button>()))
-            output.WriteLine("[" + PathOf(button.transform) + "] " + (button.interactable ? "can be tapped" : "cannot be tapped"));
+            output.WriteLine("[" + PathOf(button.transform) + "] " + (button.interactable ? "can be tapped" : "cannot be tapped") + SpriteOf(button.image, ", shows "));
+        foreach (var icon in objects.SelectMany(o => o.GetComponents<Image>()).Where(i => i.enabled && SpriteOf(i, "") != "" && i.GetComponent<Button>() == null))
+            output.WriteLine("(" + PathOf(icon.transform) + ") icon " + SpriteOf(icon, ""));
         output.WriteLine("Gold: " + PlayerData.Gold);
         output.WriteLine("Fuel: " + Percent(PlayerData.Fuel, PlayerData.MaxFuel));
         output.WriteLine("Durability: " + Percent(PlayerData.Durability, PlayerData.MaxDurability));
         output.WriteLine("Time scale: " + Time.timeScale.ToString(CultureInfo.InvariantCulture));
         output.WriteLine("Scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>The name of the sprite that the image shows, after the prefix; "" when it shows none.</summary>
+    static string SpriteOf(Image image, string prefix)
+    {
+        var sprite = image == null ? null : image.overrideSprite ?? image.sprite;
+        return sprite == null ? "" : prefix + sprite.name;
     }
 
     static string Percent(float value, float max)

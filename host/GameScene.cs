@@ -10,13 +10,17 @@ using UnityStandardAssets.CrossPlatformInput;
 
 public static class GameScene
 {
-    /// <summary>The mission of each level, index = level; level 1 is the tutorial level.</summary>
+    /// <summary>The mission of each level, index = level; level 1 is the tutorial level; levels 17 to 30 take the
+    /// kinds again from level 1's.</summary>
     public static readonly ItemType[] Missions =
     {
         ItemType.GoHomeWithTrailer, ItemType.Plowed, ItemType.Fertilized, ItemType.SeedsBought, ItemType.Sow,
         ItemType.Watered, ItemType.Harvest, ItemType.LoadedInContainer, ItemType.GrapeDeliveredToWinary,
         ItemType.SugarBought, ItemType.SugarDeliveredToWinary, ItemType.FertilizerBought, ItemType.DeliveredToHomeStore,
-        ItemType.Sold, ItemType.Refuel, ItemType.Repaired, ItemType.WorkerHired
+        ItemType.Sold, ItemType.Refuel, ItemType.Repaired, ItemType.WorkerHired,
+        ItemType.Plowed, ItemType.Fertilized, ItemType.SeedsBought, ItemType.Sow, ItemType.Watered, ItemType.Harvest,
+        ItemType.LoadedInContainer, ItemType.GrapeDeliveredToWinary, ItemType.SugarBought, ItemType.SugarDeliveredToWinary,
+        ItemType.FertilizerBought, ItemType.DeliveredToHomeStore, ItemType.Sold, ItemType.Refuel
     };
 
     static GameManager gm;
@@ -97,12 +101,19 @@ public static class GameScene
         return new Sprite { name = name };
     }
 
+    static GameObject Icon(string name, Transform parent, bool active)
+    {
+        var go = Make(name, parent, active: active);
+        Add<Image>(go).sprite = Picture(name);
+        return go;
+    }
+
     /// <summary>A text panel: its message, and an OK button that hides it and resumes the game.</summary>
-    static GameObject Panel(string name, Transform parent, string okName = "OK")
+    static GameObject Panel(string name, Transform parent, string message = "")
     {
         var panel = Make(name, parent, active: false);
-        Label("Message", panel.transform);
-        Tap(okName, panel.transform, () => { panel.SetActive(false); gm.Play(); });
+        Label("Message", panel.transform, message);
+        Tap("OK", panel.transform, () => { panel.SetActive(false); gm.Play(); });
         return panel;
     }
 
@@ -121,9 +132,9 @@ public static class GameScene
         gm.breakingText = Label("Durability", common.transform);
         gm.chooseNextCarButton = Tap("NextCar", common.transform);
         Tap("LightButton", common.transform, gm.ChangeLight);
-        gm.lightOff = Make("LightOff", common.transform);
-        gm.lightNear = Make("LightNear", common.transform, active: false);
-        gm.lightFar = Make("LightFar", common.transform, active: false);
+        gm.lightOff = Icon("LightOff", common.transform, true);
+        gm.lightNear = Icon("LightNear", common.transform, false);
+        gm.lightFar = Icon("LightFar", common.transform, false);
         gm.interactionButtonGO = CaptionedTap("RefillButton", common.transform, false).gameObject;
         gm.interactionSubTextGO = Label("RefillSubText", common.transform, "Not enough money", false).gameObject;
         gm.interactionRepairButtonGO = CaptionedTap("RepairButton", common.transform, false).gameObject;
@@ -475,7 +486,7 @@ public static class GameScene
         Set(dialog, "textMapMesh", WorkerText("ProgressMap", worker.transform));
         Set(dialog, "dialogMessage", WorkerMessage("WorkerDialog", false));
         Set(dialog, "dialogFinishMessage", WorkerMessage("WorkerFinishDialog", true));
-        Set(dialog, "dialogHarviestFinishMessage", Panel("WorkerHarvestFinished", canvas));
+        Set(dialog, "dialogHarviestFinishMessage", Panel("WorkerHarvestFinished", canvas, "Worker has harvested the field"));
         Set(dialog, "field", UnityEngine.Object.FindObjectOfType<Field>());
     }
 
@@ -598,6 +609,7 @@ public static class GameScene
         var truck = Add<LoggingTruckSpawnLogs>(Make("LoggingTruck", null, -160, 0));
         truck.trailer = Make("LogTrailer", truck.transform, 0, -5).transform;
         truck.loggingTruckLogs = Enumerable.Range(0, 3).Select(i => Make("TruckLog" + i, truck.trailer, i, 0, false).transform).ToArray();
+        if (PlayerData.GameRegime == GameRegime.Free) finish.gameObject.SetActive(false);
     }
 
     class FreeTask : Task
@@ -609,10 +621,10 @@ public static class GameScene
             reward = money;
             position = target;
             radius = 10;
-            setObjectsActiveForTask = new ObjectSet { objects = new GameObject[0] };
+            setObjectsActiveForTask = new ObjectSet { objects = new[] { target.gameObject } };
             setObjectsInactiveForTask = new ObjectSet { objects = new GameObject[0] };
             setObjectsActiveAfterTask = new ObjectSet { objects = new GameObject[0] };
-            setObjectsInactiveAfterTask = new ObjectSet { objects = new GameObject[0] };
+            setObjectsInactiveAfterTask = new ObjectSet { objects = new[] { target.gameObject } };
         }
     }
 

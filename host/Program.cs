@@ -17,6 +17,7 @@ public static class Program
                     break;
                 case "--level":
                     level = int.Parse(args[i + 1]);
+                    if (level < 0 || level >= GameScene.Missions.Length) goto default;
                     break;
                 case "--car":
                     car = (CarType)Enum.Parse(typeof(CarType), args[i + 1], true);

@@ -171,6 +171,40 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
+    public void In_free_ride_the_winery_makes_wine_from_a_grape_box_and_a_sugar_box_and_it_sells()
+    {
+        Start(GameRegime.Free);
+        Run("wait 1", "enter Bandit750_Container/Zone", "click PlugButton");
+        Trailer(TraktorInstrumentType.Bandit750_Container).Capacity = 500;
+        Run("enter Winary", "enter Shop", "click ShopButton", "wait 0.1", "click Sugar", "click Home", "enter Winary");
+        var winary = Get<Winary>("Winary");
+        Assert.Equal(1, winary.grapeBoxSpawner.countCurrent);
+        Assert.Equal(1, winary.sugarBoxSpawner.countCurrent);
+
+        Run("exit Winary", "enter Winary");
+        Assert.Equal(Container.MaxWine, Container.Wine);
+        Assert.Equal(0, winary.grapeBoxSpawner.countCurrent);
+        Assert.Equal(0, winary.sugarBoxSpawner.countCurrent);
+        Assert.False(Active("SugarStore/Stack/SugarBox[0:0:0]"));
+
+        Run("enter SellPoint", "click SellButton");
+        Assert.Contains("Canvas/Popup/Label: Sold for " + 60 * Container.MaxWine, Show());
+        Assert.Equal(0, Container.Wine);
+    }
+
+    [Fact]
+    public void An_empty_container_at_a_winery_without_a_sugar_box_gets_no_wine()
+    {
+        Start(GameRegime.Free);
+        Run("wait 1", "enter Bandit750_Container/Zone", "click PlugButton");
+        Trailer(TraktorInstrumentType.Bandit750_Container).Capacity = 500;
+        Run("enter Winary", "exit Winary", "enter Winary");
+
+        Assert.Equal(0, Container.Wine);
+        Assert.Equal(1, Get<Winary>("Winary").grapeBoxSpawner.countCurrent);
+    }
+
+    [Fact]
     public void Wine_sells_for_60_a_bottle()
     {
         StartMission(ItemType.Sold);

@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// the winery: what the container brings is unloaded into boxes
+// the winery: what the container brings is unloaded into boxes; an empty container is loaded with wine made
+// from a grape box and a sugar box
 public class Winary : MonoBehaviour
 {
     const string CONTAINER_TAG = "Container";
@@ -36,6 +37,12 @@ public class Winary : MonoBehaviour
             container.ContainerCapacity = 0;
             GameManager.instance.taskController.IncrementItem(ItemType.GrapeDeliveredToWinary);
         }
+        else if (container != null && container.Wine <= 0 && grapeBoxSpawner.countCurrent > 0 && sugarBoxSpawner.countCurrent > 0)
+        {
+            TakeBox(grapeBoxSpawner);
+            TakeBox(sugarBoxSpawner);
+            container.AddWineToTrailer();
+        }
     }
 
     void AddBox(BoxSpawner spawner)
@@ -44,6 +51,12 @@ public class Winary : MonoBehaviour
         {
             spawner.countCurrent++;
         }
+        spawner.Set();
+    }
+
+    void TakeBox(BoxSpawner spawner)
+    {
+        spawner.countCurrent--;
         spawner.Set();
     }
 }

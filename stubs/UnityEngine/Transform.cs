@@ -33,6 +33,7 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
+            if (newParent != null && newParent.IsChildOf(this)) return;
             Vector3 p = position;
             Quaternion r = rotation;
             if (parentTransform != null) parentTransform.children.Remove(this);
