@@ -10,18 +10,17 @@ using UnityStandardAssets.CrossPlatformInput;
 
 public static class GameScene
 {
-    /// <summary>The mission of each level, index = level; level 1 is the tutorial level; levels 17 to 30 take the
-    /// kinds again from level 1's.</summary>
-    public static readonly ItemType[] Missions =
+    /// <summary>One mission of each kind, levels 0 to 16; level 1 is the tutorial level.</summary>
+    static readonly ItemType[] Kinds =
     {
         ItemType.GoHomeWithTrailer, ItemType.Plowed, ItemType.Fertilized, ItemType.SeedsBought, ItemType.Sow,
         ItemType.Watered, ItemType.Harvest, ItemType.LoadedInContainer, ItemType.GrapeDeliveredToWinary,
         ItemType.SugarBought, ItemType.SugarDeliveredToWinary, ItemType.FertilizerBought, ItemType.DeliveredToHomeStore,
-        ItemType.Sold, ItemType.Refuel, ItemType.Repaired, ItemType.WorkerHired,
-        ItemType.Plowed, ItemType.Fertilized, ItemType.SeedsBought, ItemType.Sow, ItemType.Watered, ItemType.Harvest,
-        ItemType.LoadedInContainer, ItemType.GrapeDeliveredToWinary, ItemType.SugarBought, ItemType.SugarDeliveredToWinary,
-        ItemType.FertilizerBought, ItemType.DeliveredToHomeStore, ItemType.Sold, ItemType.Refuel
+        ItemType.Sold, ItemType.Refuel, ItemType.Repaired, ItemType.WorkerHired
     };
+
+    /// <summary>The mission of each level, index = level: the kinds, then levels 17 to 30 take them again from level 1's.</summary>
+    public static readonly ItemType[] Missions = Kinds.Concat(Kinds.Skip(1).Take(30 - 16)).ToArray();
 
     static GameManager gm;
     static Transform canvas;
