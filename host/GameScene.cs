@@ -320,9 +320,10 @@ public static class GameScene
         var tractor = Car("HeadTracktor", CarType.Traktor, 0);
         var harvester = Car("Harvester", CarType.Harvester, 10);
         Add<Animator>(harvester.gameObject);
-        var reel = Make("Reel", harvester.transform, 0, 4);
+        var reel = Make("Reel", harvester.transform, 0, -4);
         Add<TraktorInstrument>(reel).type = TraktorInstrumentType.Harvester;
         Trigger(reel, false);
+        Add<BoxCollider>(Make("AnitSpaceCollider", reel.transform));
         var tube = Make("HarvesterTube", harvester.transform, 2, 0);
         Add<Animator>(tube);
         var spout = Make("Tube", tube.transform, 3, 0);

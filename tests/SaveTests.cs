@@ -34,6 +34,21 @@ public class SaveTests : GameTest
     }
 
     [Fact]
+    public void A_mission_saves_the_car_positions_that_free_ride_stored()
+    {
+        Start(GameRegime.Free);
+        Run("wait 1", "enter Repair", "click NextCar", "enter Shop", "quit");
+
+        Start(GameRegime.Mission, 2);
+        Run("wait 1", "quit");
+
+        Start(GameRegime.Free);
+        Run("wait 0.1");
+        Assert.Equal(Find("Repair").transform.position, Find("HeadTracktor").transform.position);
+        Assert.Equal(Find("Shop").transform.position, Find("Harvester").transform.position);
+    }
+
+    [Fact]
     public void A_start_with_the_gold_saved_but_no_file_writes_one_with_the_defaults()
     {
         Start(GameRegime.Free);

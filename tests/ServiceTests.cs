@@ -193,7 +193,7 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void An_empty_container_at_a_winery_without_a_sugar_box_gets_no_wine()
+    public void A_container_at_a_winery_without_a_sugar_box_or_with_bought_fertilizer_gets_no_wine()
     {
         Start(GameRegime.Free);
         Run("wait 1", "enter Bandit750_Container/Zone", "click PlugButton");
@@ -202,6 +202,12 @@ public class ServiceTests : GameTest
 
         Assert.Equal(0, Container.Wine);
         Assert.Equal(1, Get<Winary>("Winary").grapeBoxSpawner.countCurrent);
+
+        Run("enter Shop", "click ShopButton", "wait 0.1", "click Sugar", "click Home", "enter Winary",
+            "enter Shop", "click ShopButton", "wait 0.1", "click Fertilizer", "click Home", "enter Winary");
+        Assert.Equal(0, Container.Wine);
+        Assert.True(Cargo.FertilizerBought);
+        Assert.Equal(1, Get<Winary>("Winary").sugarBoxSpawner.countCurrent);
     }
 
     [Fact]

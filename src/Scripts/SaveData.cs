@@ -303,7 +303,7 @@ public class PlayerData : MonoBehaviour
                         carPositions[i] = new Vector3Serializer(GameManager.instance.cars[i].view.transform.position);
                         carRotations[i] = new QuaternionSerializer(GameManager.instance.cars[i].view.transform.rotation);
                     }
-                    else if ((SceneManager.GetActiveScene().name == "menu") || (GameRegime == GameRegime.ModeSelect))
+                    else
                     {
                         data.carPositions[i] = carPositions[i];
                         data.carRotations[i] = carRotations[i];

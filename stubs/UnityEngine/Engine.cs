@@ -121,13 +121,18 @@ namespace UnityEngine
                 if (!inv.Item1.destroyed) Send(inv.Item1, inv.Item2, null);
             }
             Broadcast("LateUpdate");
+            DestroyDue();
+            if (pendingScene != null) DoLoadScene();
+        }
+
+        static void DestroyDue()
+        {
             foreach (var d in toDestroy.ToList())
             {
                 if (time < d.Item2 - 1e-6) continue;
                 toDestroy.Remove(d);
                 DestroyNow(d.Item1);
             }
-            if (pendingScene != null) DoLoadScene();
         }
 
         /// <summary>Runs frames for that many seconds of unscaled time.</summary>
@@ -473,6 +478,8 @@ namespace UnityEngine
             building = true;
             Catch(() => UnityEngine.SceneManagement.SceneManager.RaiseLoaded(name), "sceneLoaded");
             EndBuild();
+            // what the new scene destroys in Awake is gone by the end of the frame that loaded it
+            DestroyDue();
         }
 
         // ---- contacts reported by the host ----
