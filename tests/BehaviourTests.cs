@@ -51,6 +51,7 @@ public class BehaviourTests : GameTest
         var tree = Find("Tree1");
         Assert.Equal(2000f, tree.GetComponent<Rigidbody>().mass);
         Assert.Same(tree.transform, Find("Tree0").transform.parent);
+        Assert.Same(tree.transform, Find("Tree2").transform.parent);
         Assert.True(GameManager.instance.treeBreak.isPlaying);
         Assert.Equal(EvacuationState.Decoupled, Get<CarEvacuation>("EvacuationTruck").State);
 
@@ -194,8 +195,12 @@ public class BehaviourTests : GameTest
         var boxes = Find("GrapeStore/Stack").GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("GrapeBox")).ToList();
         Assert.Equal(4, boxes.Count);
         Assert.Equal(2, boxes.Count(b => b.gameObject.activeSelf));
+        Assert.Equal(Find("GrapeStore/Stack").transform.position, boxes[0].position);
         Run("send BoxLimiter ClearSet");
         Assert.All(boxes, b => Assert.False(b.gameObject.activeSelf));
+
+        Run("send BoxLimiter Spawn -1");
+        Assert.Equal(27, Find("GrapeStore/Stack").transform.childCount);
     }
 
     [Fact]

@@ -101,6 +101,10 @@ public class DrivingTests : GameTest
         Assert.Equal(CarType.Traktor, GameManager.instance.playerCar.type);
         Assert.False(Active("HarvesterGUI"));
         Assert.Null(GameManager.instance.fieldsController.currentInstrument);
+
+        var fuel = PlayerData.Fuel;
+        Run("drive 10");
+        Assert.InRange(fuel - PlayerData.Fuel, 0.001f, 0.003f);
     }
 
     [Fact]

@@ -51,6 +51,25 @@ public class FreeRideTests : GameTest
     }
 
     [Fact]
+    public void The_random_giver_puts_back_the_objects_of_the_task_it_picked_next()
+    {
+        Start(GameRegime.Free);
+        var giver = Get<TaskGiver>("TaskGiverRandom");
+        Run("wait 1", "enter TaskGiverRandom", "click TaskPanel/OK", "exit TaskGiverRandom", "enter FinishPoint", "click Continue");
+        var next = giver.randomMissionContainer.First(t => t != giver.task);
+        next.setObjectsActiveForTask.objects = new[] { Find("FinishPoint"), Find("Log") };
+        giver.randomMissionContainer = new[] { next };
+        var log = Find("Log").transform;
+        var start = log.position;
+
+        Run("wait 300", "enter TaskGiverRandom", "click TaskPanel/OK", "exit TaskGiverRandom");
+        Assert.Same(next, Tasks.CurrentTask);
+        log.position += new Vector3(5, 0, 0);
+        Run("enter FinishPoint", "click Continue", "wait 0.1");
+        Assert.Equal(start, log.position);
+    }
+
+    [Fact]
     public void Givers_of_the_other_car_stay_hidden_and_the_random_giver_picks_from_its_list()
     {
         Start(GameRegime.Free, 0, CarType.Harvester);

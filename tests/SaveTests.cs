@@ -64,14 +64,14 @@ public class SaveTests : GameTest
     }
 
     [Fact]
-    public void Without_free_ride_gold_saved_the_file_is_not_read()
+    public void Without_free_ride_gold_saved_the_file_is_read_all_the_same()
     {
         Start(GameRegime.Mission, 1);
         Run("wait 1", "enter FinishPoint");
         Assert.Equal(2, PlayerData.highestLevel);
 
         Start(GameRegime.Mission, 2);
-        Assert.Equal(1, PlayerData.highestLevel);
-        Assert.Equal(0, PlayerData.tutorialCompleted);
+        Assert.Equal(2, PlayerData.highestLevel);
+        Assert.Equal(1, PlayerData.tutorialCompleted);
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -52,12 +53,31 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void The_shop_has_nothing_without_a_trailer()
+    public void The_shop_has_nothing_without_a_trailer_nor_without_the_gold()
     {
         StartMission(ItemType.SeedsBought);
         Run("enter Shop");
         Assert.Contains("Canvas/Popup/Label: You don’t have any trailer.", Show());
         Assert.False(Active("ShopButton"));
+
+        PlayerData.Gold = 100;
+        Run("enter terra_Seeder/Zone", "click PlugButton", "enter Shop", "click ShopButton", "wait 0.1");
+        Assert.Contains("[Canvas/ShopMenu/Seeds] cannot be tapped", Show());
+        Run("click Seeds");
+        Assert.Equal(100, PlayerData.Gold);
+    }
+
+    [Fact]
+    public void A_watched_ad_pays_150_once_while_the_shop_is_open()
+    {
+        StartMission(ItemType.SugarBought);
+        var adWatched = typeof(MIBEVO_Show).GetField("IncentivizedComplited", BindingFlags.Static | BindingFlags.NonPublic);
+        Run("enter Bandit750_Container/Zone", "click PlugButton", "enter Shop", "click ShopButton", "wait 0.1");
+        ((System.Action)adWatched.GetValue(null))();
+        Assert.Equal(550, PlayerData.Gold);
+
+        Run("click Home");
+        Assert.Null(adWatched.GetValue(null));
     }
 
     [Fact]
@@ -136,6 +156,8 @@ public class ServiceTests : GameTest
         Run("click FillTubeButton", "enter Bandit750_Container/Container", "wait 0.1");
 
         Assert.Equal(1000, Container.ContainerCapacity);
+        Assert.Equal(100, GameManager.instance.currentPlayerCarInfo.Capacity);
+        Assert.Equal(0, GameManager.instance.taskController.LoadedInContainer);
         Assert.Contains("Pull/Popup/InGamePopup(Clone)/Text: Trailer is full!", Show());
         Assert.All(Container.grapeContainers, g => Assert.True(g.activeSelf));
     }
@@ -265,7 +287,7 @@ public class ServiceTests : GameTest
         Assert.Equal(0f, Time.timeScale);
 
         Run("click Accept", "wait 5");
-        Assert.Equal("40%", Get<TextMesh>("Worker/Progress").text);
+        Assert.Equal("50%", Get<TextMesh>("Worker/Progress").text);
         Run("wait 6");
         Assert.All(GameManager.instance.fieldsController.farmFields[0].fieldInfo.cells.Cast<FieldCellInfo>(), c => Assert.Equal(FieldState.Plowed, c.state));
         Assert.Equal(300, PlayerData.Gold);

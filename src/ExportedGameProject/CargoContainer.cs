@@ -148,10 +148,12 @@ public class CargoContainer : MonoBehaviour
         if (_trailer == null)
             return;
 
-        Wine = MaxWine;
         ContainerCapacity = 0;
+        Wine = MaxWine;
 
         var s = FindObjectOfType<ShopCargo>();
+        if (s == null)
+            return;
         s.FertilizerBought = false;
         s.SugarBought = false;
     }

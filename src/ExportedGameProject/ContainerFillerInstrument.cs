@@ -41,11 +41,15 @@ public class ContainerFillerInstrument : MonoBehaviour
             if (!locker)
             {
                 locker = true;
-                GameManager.instance.fieldsController.Harvested(Agriculture.Wheat, -1);
+                bool hasRoom = container.ContainerCapacity < container.MaxCapacity;
+                if (hasRoom)
+                {
+                    GameManager.instance.fieldsController.Harvested(Agriculture.Wheat, -1);
+                }
                 ++container.ContainerCapacity;
 
                 StartCoroutine(UnlockCoroutine());
-                if (GameManager.instance.taskController)
+                if (hasRoom && GameManager.instance.taskController)
                 {
                     GameManager.instance.taskController.LoadedInContainer++;
                 }

@@ -109,7 +109,7 @@ public class WorkerDialog : MonoBehaviour
 		{
 			yield return new WaitForSeconds(1f);
 			textMesh.transform.LookAt(playerCameraTr);
-			textMesh.text = i * 10 + "%";
+			textMesh.text = (i + 1) * 10 + "%";
 			textMapMesh.text = textMesh.text;
 		}
 

@@ -46,6 +46,7 @@ public class WorkerDialogMessage : MonoBehaviour
 		}
 		else
 		{
+			image1.gameObject.SetActive(true);
 			image1.overrideSprite = icon1;
 		}
 

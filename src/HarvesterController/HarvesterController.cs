@@ -35,7 +35,7 @@ public class HarvesterController : MonoBehaviour {
 	private void SetReelToWorkButtonHandler() {
 		bool isReelActive = reelAnimator.GetBool(ACTIVE_ANIM_STATE);
 		reelAnimator.SetBool(ACTIVE_ANIM_STATE, !isReelActive);
-		triggerReel.enabled = true;
+		triggerReel.enabled = !isReelActive;
 
 		if (!reelAnimator.GetBool (ACTIVE_ANIM_STATE))
 			setReelToWorkStateButton.image.overrideSprite = workState;

@@ -22,7 +22,7 @@ public class ObjectBreaker : MonoBehaviour
 			other.gameObject.GetComponent<Collider>().enabled = true;
 
 			int sibling = other.gameObject.transform.GetSiblingIndex();
-			for (int i = 0; i < other.gameObject.transform.parent.GetChildCount(); i++)
+			for (int i = other.gameObject.transform.parent.GetChildCount() - 1; i >= 0; i--)
 			{
 				if (sibling == i)
 					continue;

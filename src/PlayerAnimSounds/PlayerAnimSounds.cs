@@ -6,12 +6,14 @@ public class PlayerAnimSounds : MonoBehaviour {
 	public void PlayTowSound() {
 		AudioManager.instance.StopSoundClip ();
 		AudioManager.instance.PlaySoundClip ("hydraulic", true);
+		StopAllCoroutines();
 		StartCoroutine(StopHydraulicCr(1));
 	}
 
 	public void PlayLongTowSound() {
 		AudioManager.instance.StopSoundClip ();
 		AudioManager.instance.PlaySoundClip ("hydraulic", true);
+		StopAllCoroutines();
 		StartCoroutine(StopHydraulicCr(10));
 	}
 

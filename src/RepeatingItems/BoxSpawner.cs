@@ -38,14 +38,14 @@ public class BoxSpawner : MonoBehaviour, ILimitedObject
 			{
 				for (int k = 0; k < limits.z; k++)
 				{
-					if ((count != -1) && (curCount < count))
+					if ((count == -1) || (curCount < count))
 					{
 						curCount++;
 
 						GameObject newGO = Instantiate(prefab);
 						newGO.transform.parent = parentSpawn;
 						newGO.name = string.Format("{0}[{1}:{2}:{3}]", prefab.name, i, j, k);
-						newGO.transform.position = GetSpawnPoint(parentSpawn.localPosition, i, j, k);
+						newGO.transform.position = GetSpawnPoint(parentSpawn.position, i, j, k);
 
 						listObj.Add(newGO);
 					}

@@ -8,8 +8,8 @@ public class OpenCloseBarrier : MonoBehaviour
 	{
 		if (other.tag == "Player")
 		{
-			StopCoroutine(CloseBarrier());
-			StartCoroutine(OpenBarrier());
+			StopCoroutine("CloseBarrier");
+			StartCoroutine("OpenBarrier");
 		}
 	}
 
@@ -22,8 +22,8 @@ public class OpenCloseBarrier : MonoBehaviour
 	{
 		if (other.tag == "Player")
 		{
-			StopCoroutine(OpenBarrier());
-			StartCoroutine(CloseBarrier());
+			StopCoroutine("OpenBarrier");
+			StartCoroutine("CloseBarrier");
 		}
 	}
 

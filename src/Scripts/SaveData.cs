@@ -135,6 +135,7 @@ public class PlayerData : MonoBehaviour
                     gold = 2000;
                 }
             }
+            LoadBinaryFile();
             return;
         }
         if (GameRegime == GameRegime.Free && SceneManager.GetActiveScene().name == "game" || SceneManager.GetActiveScene().name == "menu")

@@ -698,7 +698,7 @@ public class TaskController : MonoBehaviour {
 
 	void OnTriggerExit(Collider col) {
 	// если машина выехала из зоны задания
-	  if(col.tag == "MainCamera") {
+	  if((col.tag == "Instrument")&&(col.gameObject.name == "terra_Seeder")) {
 	    Correct_zone = false;
 	    if(currentTask.radius > 0)
 	    arrow.gameObject.SetActive(true);

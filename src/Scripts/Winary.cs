@@ -37,7 +37,7 @@ public class Winary : MonoBehaviour
             container.ContainerCapacity = 0;
             GameManager.instance.taskController.IncrementItem(ItemType.GrapeDeliveredToWinary);
         }
-        else if (container != null && container.Wine <= 0 && !shopCargo.FertilizerBought && grapeBoxSpawner.countCurrent > 0 && sugarBoxSpawner.countCurrent > 0)
+        else if (container != null && container.Wine <= 0 && (shopCargo == null || !shopCargo.FertilizerBought) && grapeBoxSpawner.countCurrent > 0 && sugarBoxSpawner.countCurrent > 0)
         {
             TakeBox(grapeBoxSpawner);
             TakeBox(sugarBoxSpawner);

@@ -254,7 +254,7 @@ public class GameManager : MonoBehaviour
     {
         PlayerData.FuelChanged -= FuelGUIChange;
         PlayerData.FuelChanged -= CheckForEmptyPetrolTank;
-        StopCoroutine(ConsumeFuelAndApplyCarWear());
+        StopCoroutine("ConsumeFuelAndApplyCarWear");
 
         playerRCC = instance.playerTransform.GetComponent<RCCCarControllerV2>();
 
@@ -265,7 +265,7 @@ public class GameManager : MonoBehaviour
             PlayerData.MaxFuel = 100;
         }
 
-        StartCoroutine(ConsumeFuelAndApplyCarWear());
+        StartCoroutine("ConsumeFuelAndApplyCarWear");
 
         PlayerData.FuelChanged += FuelGUIChange;
         PlayerData.FuelChanged += CheckForEmptyPetrolTank;
@@ -512,6 +512,7 @@ public class GameManager : MonoBehaviour
         }
         if (shopButton.onClick.GetPersistentEventCount() < 1)
         {
+            shopButton.onClick.RemoveAllListeners();
             shopButton.onClick.AddListener(delegate
             {
                 MIBEVO_Show.Instance.ShowNow();

@@ -108,6 +108,8 @@ public class SprinklerController : MonoBehaviour
 
     void EnableParticles()
     {
+        if (GameManager.instance.fieldsController.currentInstrument == null)
+            return;
         if (!sprinklerAnimator.GetBool(SPRINKLE_ANIM_STATE))
         {
             sprinklerButton.image.overrideSprite = workState;

@@ -5,7 +5,7 @@ public class SliderKostil : MonoBehaviour
 {
 
     // Use this for initialization
-    void Start()
+    void OnEnable()
     {
         var obj = transform.FindChild("Fill Area");
         Slider slider = GetComponent<Slider>();

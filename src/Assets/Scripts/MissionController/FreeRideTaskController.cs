@@ -197,7 +197,7 @@ public class FreeRideTaskController : MonoBehaviour
         if (CurrentTask == null)
             return;
 
-        Gizmos.color = new Color(0, 255, 0, 128);
+        Gizmos.color = new Color(0, 1, 0, 0.5F);
         Gizmos.DrawSphere(transform.position, CurrentTask.radius);
 
     }

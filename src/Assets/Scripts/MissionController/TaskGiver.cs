@@ -86,6 +86,11 @@ public class TaskGiver : MonoBehaviour
         yield return new WaitForSeconds(300f);
         BlockMission = false;
         GetRandomMissionIfNeeded();
+        if (chooseRandomly)
+        {
+            initialObjectPositions = Array.ConvertAll(task.setObjectsActiveForTask.objects, o => o.transform.position);
+            initialObjectQuaternions = Array.ConvertAll(task.setObjectsActiveForTask.objects, o => o.transform.rotation);
+        }
         activeMarker.SetActive(true);
     }
 }

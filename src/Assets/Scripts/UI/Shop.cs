@@ -38,6 +38,7 @@ public class Shop : MonoBehaviour
             GameManager.instance.Play();
         });
 
+        MIBEVO_Show.IncentivizedComplited -= GiveReward;
         MIBEVO_Show.IncentivizedComplited += GiveReward;
 	}
 
@@ -75,9 +76,9 @@ public class Shop : MonoBehaviour
         fertilizerButton.onClick.AddListener(BuyFertilizer);
         sugarButton.onClick.AddListener(BuySugar);        
 
-        seedsButton.interactable = GameManager.instance.fieldsController.type == TraktorInstrumentType.Seeder;
-        fertilizerButton.interactable = GameManager.instance.fieldsController.type == TraktorInstrumentType.Bandit750_Container;
-        sugarButton.interactable = GameManager.instance.fieldsController.type == TraktorInstrumentType.Bandit750_Container;
+        seedsButton.interactable = GameManager.instance.fieldsController.type == TraktorInstrumentType.Seeder && PlayerData.Gold >= GetPrice(Products.Seeds);
+        fertilizerButton.interactable = GameManager.instance.fieldsController.type == TraktorInstrumentType.Bandit750_Container && PlayerData.Gold >= GetPrice(Products.Fertilizer);
+        sugarButton.interactable = GameManager.instance.fieldsController.type == TraktorInstrumentType.Bandit750_Container && PlayerData.Gold >= GetPrice(Products.Sugar);
 
         earnButton.onClick.RemoveAllListeners();
         earnButton.onClick.AddListener(this.EarnButton);

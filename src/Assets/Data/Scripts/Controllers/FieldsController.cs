@@ -389,7 +389,7 @@ public class FieldsController : MonoBehaviour
 
     public void Fertilized(int count = -1)
     {
-        if (FieldChangedByVehicle != null && count>0)
+        if (FieldChangedByVehicle != null && count<0)
             FieldChangedByVehicle(this.type);
 
         if (_currentTrailer == null) return;
