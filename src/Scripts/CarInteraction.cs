@@ -26,14 +26,13 @@ public class CarInteraction : MonoBehaviour
 		if(PlayerData.GameRegime == GameRegime.Mission)
         {
 			var highlight = transform.Find("Highlight").gameObject;
-			var trHighlight = highlight.transform;
 			var actionReq = GameManager.instance.taskController.currentTask.actionRequired;
 			switch (carStat)
 			{
 				case CarEvents.Refilling:
 					if (actionReq == ItemType.Refuel)
 					{
-						trHighlight.gameObject.SetActive(true);
+						highlight.SetActive(true);
 					} else
                     {
 						highlight.SetActive(false);
@@ -42,7 +41,7 @@ public class CarInteraction : MonoBehaviour
 				case CarEvents.Repairing:
 					if (actionReq == ItemType.Repaired)
 					{
-						trHighlight.gameObject.SetActive(true);
+						highlight.SetActive(true);
 					}
 					else
 					{
@@ -55,7 +54,7 @@ public class CarInteraction : MonoBehaviour
 				case CarEvents.Shop:
 					if (actionReq == ItemType.SeedsBought || actionReq == ItemType.FertilizerBought)
 					{
-						trHighlight.gameObject.SetActive(true);
+						highlight.SetActive(true);
 					}
 					else
 					{
@@ -65,7 +64,7 @@ public class CarInteraction : MonoBehaviour
 				case CarEvents.Home:
 					if(actionReq == ItemType.DeliveredToHomeStore)
                     {
-						trHighlight.gameObject.SetActive(true);
+						highlight.SetActive(true);
 					}
 					else
 					{

@@ -283,8 +283,8 @@ public class PlayerData : MonoBehaviour
             PlayerCar currentCar = GetCurrentCar();
             if (currentCar != null)
             {
-                GetCurrentCar().tankVolume = Fuel;
-                GetCurrentCar().durability = Durability;
+                currentCar.tankVolume = Fuel;
+                currentCar.durability = Durability;
             }
             if (SceneManager.GetActiveScene().name == "game" && GameRegime == GameRegime.Free)
             {
@@ -344,8 +344,8 @@ public class PlayerData : MonoBehaviour
                 PlayerCar car = GetCurrentCar();
                 if (car != null)
                 {
-                    Fuel = GetCurrentCar().tankVolume;
-                    Durability = GetCurrentCar().durability;
+                    Fuel = car.tankVolume;
+                    Durability = car.durability;
                 }
                 if (SceneManager.GetActiveScene().name == "game" && GameRegime == GameRegime.Free && GameManager.instance != null && data.carPositions != null)
                 {

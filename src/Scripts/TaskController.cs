@@ -547,7 +547,6 @@ public class TaskController : MonoBehaviour {
 	IEnumerator MakeTrailerFullOfCargo()
 	{
 		yield return null;
-		CargoContainer[] containers = FindObjectsOfType<CargoContainer>();
 		LoadWineIntoTrailer();
 	}
 

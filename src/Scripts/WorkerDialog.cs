@@ -185,7 +185,7 @@ public class WorkerDialog : MonoBehaviour
 		}
 		Debug.Log("Show!!");
 
-		bool isAvailableToBuyIt = PlayerData.Gold >= oneStepOfWorkPrice ? true : false;
+		bool isAvailableToBuyIt = PlayerData.Gold >= oneStepOfWorkPrice;
 
 		if (isAvailableToBuyIt)
 		{

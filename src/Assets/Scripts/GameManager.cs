@@ -10,9 +10,6 @@ public class GameManager : MonoBehaviour
 {
     public static GameManager instance;
 
-    private const int PAYFORREPAIR = 100;
-    private const int PAYFORFUEL = 50;
-
     [Header("Farming Controller References")] // ---- Farming Controller References ---- //
     public FieldsController fieldsController;
     public Button chooseNextCarButton;
@@ -368,11 +365,6 @@ public class GameManager : MonoBehaviour
 
         if (PlayerData.Fuel / PlayerData.MaxFuel < 0.02)
         {
-            bool isRepayed = false;
-            if (PlayerData.Gold >= PAYFORFUEL)
-            {
-                isRepayed = true;
-            }
             if (playerRCC.engineRunning == true)
             {
                 playerRCC.KillOrStartEngine();
@@ -415,12 +407,6 @@ public class GameManager : MonoBehaviour
         }
         if (PlayerData.Durability / PlayerData.MaxDurability < 0.08)        
         {
-            bool isRepayed = false;
-
-            if (PlayerData.Gold >= PAYFORREPAIR)
-            {
-                isRepayed = true;
-            }
             if (playerRCC.engineRunning == true)
             {
                 playerRCC.KillOrStartEngine();

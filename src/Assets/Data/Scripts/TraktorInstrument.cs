@@ -15,7 +15,7 @@ public class TraktorInstrument : MonoBehaviour
         var joint = GetComponent<ConfigurableJoint>();
         if (joint)
         {
-            jointConnectedAnchorSettings = GetComponent<ConfigurableJoint>().connectedAnchor;
+            jointConnectedAnchorSettings = joint.connectedAnchor;
         }
     }
 

@@ -152,7 +152,6 @@ public class FreeRideTaskController : MonoBehaviour
     void SetTaskTarget()
     {
         taskController.ItemIncremented = null;
-        ItemType requiredType = CurrentTask.actionRequired;
     }
 
     IEnumerator CrUpdateArrow()

@@ -31,16 +31,7 @@ public class SmoothLookAt : MonoBehaviour
             else
             {
                 // Just lookat
-                _myTransform.rotation =
-
-                Quaternion.FromToRotation(
-                    -Vector3.forward,
-                    (
-                    new Vector3(
-                        target.position.x,
-                        target.position.y,
-                        target.position.z
-                            ) - _myTransform.position).normalized);
+                _myTransform.rotation = Quaternion.FromToRotation(-Vector3.forward, (target.position - _myTransform.position).normalized);
 
                 float distance = Vector3.Distance(target.position, _myTransform.position);
                 if (distance < minDistance)

@@ -114,12 +114,10 @@ public class Shop : MonoBehaviour
         {
             case Products.Seeds:
                 {
-                    var trailer = PlayerData.instance.playerTrailers.FirstOrDefault(i => i.type == TraktorInstrumentType.Seeder || i.type == TraktorInstrumentType.ZGB_Seeder);
                     return 150;
                 }
             case Products.Fertilizer:
                 {
-                    var trailer = PlayerData.instance.playerTrailers.FirstOrDefault(i => i.type == TraktorInstrumentType.Fertilizer);
                     return 100;
                 }
             case Products.Sugar:
@@ -172,7 +170,6 @@ public class Shop : MonoBehaviour
     {
         int price = GetPrice(Products.Sugar);
         PlayerData.Gold -= price;
-        var trailer = PlayerData.instance.playerTrailers.FirstOrDefault(i => i.type == TraktorInstrumentType.Bandit750_Container);
         if (GameManager.instance.taskController)
         {
             GameManager.instance.taskController.SugarBought++;
