@@ -24,7 +24,6 @@ public class PopupInfo : MonoBehaviour
     public void ShowTimeIndependent(string text)
     {
         gameObject.SetActive(true);
-        label.text = text;
         StopAllCoroutines();
         label.text = text;
         StartCoroutine("cr_ShowTimeIndependent");

@@ -399,7 +399,6 @@ public class PlayerData : MonoBehaviour
              new PlayerTrailer(TraktorInstrumentType.ZGB_Seeder, 3000,false)
                                           };
 
-        fieldInfos = null;
         fieldInfos = new List<FieldInformation>();
 
     }

@@ -524,8 +524,6 @@ public class GameManager : MonoBehaviour
                 PlayerData.Gold += priceForWineBottle * cargoContainer.Wine;
                 instance.popupInfo.Show("Sold for " + priceForWineBottle * cargoContainer.Wine);
                 cargoContainer.Wine = 0;
-
-                cargoContainer.Wine = 0;
                 if (instance.taskController)
                 {
                     instance.taskController.Sold++;
