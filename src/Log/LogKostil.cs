@@ -2,26 +2,26 @@ using UnityEngine;
 
 public class LogKostil : MonoBehaviour {
 
-	private CarEvacuation ce; 
+	private CarEvacuation carEvacuation; 
 	public GameObject[] logGameobjects;
 	private bool logsWithRigidbody;
 	private float timerForRBEnabling;
 
 	private void Start () {
 		logsWithRigidbody = false;
-		ce = GetComponent<CarEvacuation> ();
+		carEvacuation = GetComponent<CarEvacuation> ();
 		timerForRBEnabling = 0;
 	}
 
 	private void FixedUpdate () {
-		if (ce && ce.State == EvacuationState.Coupled) {
+		if (carEvacuation && carEvacuation.State == EvacuationState.Coupled) {
 			timerForRBEnabling += Time.fixedDeltaTime;
 
 			if (!logsWithRigidbody && timerForRBEnabling > 3f) {
 				logsWithRigidbody = true;
 
-				foreach (var i in logGameobjects) {
-					Rigidbody rb = i.AddComponent<Rigidbody> ();
+				foreach (var log in logGameobjects) {
+					Rigidbody rb = log.AddComponent<Rigidbody> ();
 
 					rb.mass = 300f;
 					rb.drag = 1.76f;
@@ -32,12 +32,12 @@ public class LogKostil : MonoBehaviour {
 					rb.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
 				}
 			}
-		} else if (ce && ce.State == EvacuationState.Decoupled) {
+		} else if (carEvacuation && carEvacuation.State == EvacuationState.Decoupled) {
 			timerForRBEnabling = 0;
 
 			if (logsWithRigidbody) {
-				foreach (var i in logGameobjects) {
-				Destroy (i.GetComponent<Rigidbody> ());
+				foreach (var log in logGameobjects) {
+				Destroy (log.GetComponent<Rigidbody> ());
 				}
 				logsWithRigidbody = false;
 			}

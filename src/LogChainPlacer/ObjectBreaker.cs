@@ -27,8 +27,8 @@ public class ObjectBreaker : MonoBehaviour
 				if (sibling == i)
 					continue;
 				
-				Transform obj = other.gameObject.transform.parent.GetChild(i);
-				obj.SetParent(other.gameObject.transform);
+				Transform child = other.gameObject.transform.parent.GetChild(i);
+				child.SetParent(other.gameObject.transform);
 			}
 
 			rb = other.gameObject.AddComponent<Rigidbody>();
@@ -37,12 +37,12 @@ public class ObjectBreaker : MonoBehaviour
 			winchButtonClose.onClick.Invoke();
 			GameManager.instance.treeBreak.Play();
 
-			StartCoroutine(Destroy(rb,other.gameObject.GetComponent<Collider>()));
+			StartCoroutine(DestroyLater(rb,other.gameObject.GetComponent<Collider>()));
 
 		}
 	}
 
-	IEnumerator Destroy(Rigidbody rb, Collider col)
+	IEnumerator DestroyLater(Rigidbody rb, Collider col)
 	{
 		yield return new WaitForSeconds(5);
 		Destroy(rb);

@@ -14,12 +14,12 @@ public class MonoPull : MonoBehaviour {
 	}
 
 	private Dictionary <string, List<PullNode>> hash;
-	private Dictionary <string, GameObject> aux;
+	private Dictionary <string, GameObject> templates;
 
 	public void Init() {
 		Instance = this;
 		hash = new Dictionary<string, List<PullNode>>();
-		aux = new Dictionary<string, GameObject>();
+		templates = new Dictionary<string, GameObject>();
 
 		Transform trn;
 
@@ -27,7 +27,7 @@ public class MonoPull : MonoBehaviour {
 			trn = transform.GetChild(i);
 
 			hash.Add(trn.name, new List<PullNode>());
-			aux.Add(trn.name, trn.GetChild(0).gameObject);
+			templates.Add(trn.name, trn.GetChild(0).gameObject);
 
 			for (int j = 1; j < trn.childCount; j++) {
 				hash[trn.name].Add(new PullNode() {obj = trn.GetChild(j).gameObject});
@@ -64,8 +64,8 @@ public class MonoPull : MonoBehaviour {
 		GameObject obj;
 		PullNode pn;
 
-		obj = Instantiate(aux[key]);
-		obj.transform.SetParent(aux[key].transform.parent);
+		obj = Instantiate(templates[key]);
+		obj.transform.SetParent(templates[key].transform.parent);
 		pn = new PullNode() { obj = obj };
 		hash[key].Add(pn);
 

@@ -84,7 +84,7 @@ public class PlayerData : MonoBehaviour
     }
 
     private static int showRateUsCounter = 0;
-    public static int ShowRateUsConuter
+    public static int ShowRateUsCounter
     {
         get { return showRateUsCounter; }
         set
@@ -199,7 +199,7 @@ public class PlayerData : MonoBehaviour
 
     public void IncrementRateUsCounterInFreeRideMode(int count = 1)
     {
-        if (GameRegime == GameRegime.Free) ShowRateUsConuter += count;
+        if (GameRegime == GameRegime.Free) ShowRateUsCounter += count;
     }
 
     public void SaveData()

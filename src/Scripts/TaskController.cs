@@ -28,7 +28,7 @@ public class TaskController : MonoBehaviour {
 
 	//rate us counter
 	private static int showRateUsCounter = 0;
-	public static int ShowRateUsConuter
+	public static int ShowRateUsCounter
 	{
 		get { return showRateUsCounter; }
 		set

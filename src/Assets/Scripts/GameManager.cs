@@ -187,7 +187,7 @@ public class GameManager : MonoBehaviour
         interactionRepairButton = interactionRepairButtonGO.GetComponent<Button>();
         interactionRepairButtonText = interactionRepairButtonGO.transform.GetChild(0).GetComponent<Text>();
 
-        currentPlayerCarInfo = SetCurrentPlayerCarInfo();
+        currentPlayerCarInfo = GetCurrentPlayerCarInfo();
 
         SetUpFuelConsumption();
         SetUpBreaking();
@@ -271,19 +271,19 @@ public class GameManager : MonoBehaviour
         CheckForEmptyPetrolTank();
     }
 
-    PlayerCar SetCurrentPlayerCarInfo()
+    PlayerCar GetCurrentPlayerCarInfo()
     {
-        PlayerCar temp = PlayerData.instance.GetCurrentCar();
+        PlayerCar car = PlayerData.instance.GetCurrentCar();
         if (PlayerData.GameRegime == GameRegime.Mission)
         {
-            temp = PlayerData.instance.GetCarOfType(instance.taskController.currentTask.carType);
+            car = PlayerData.instance.GetCarOfType(instance.taskController.currentTask.carType);
         }
-        if (temp == null)
+        if (car == null)
         {
             Debug.Log("LoadDefault car");
-            temp = PlayerData.instance.GetCarOfType(CarType.Traktor);
+            car = PlayerData.instance.GetCarOfType(CarType.Traktor);
         }
-        return temp;
+        return car;
     }
 
 
@@ -903,15 +903,15 @@ public class GameManager : MonoBehaviour
     Transform GetClosestResetPoint()
     {
         Transform result = null;
-        float d = float.PositiveInfinity;
+        float closestDistance = float.PositiveInfinity;
         Vector3 playerPosition = playerTransform.position;
         foreach (Transform t in instance.resPoints)
         {
-            float i = Vector3.Distance(t.position, playerPosition);
-            if (i < d)
+            float distance = Vector3.Distance(t.position, playerPosition);
+            if (distance < closestDistance)
             {
                 result = t;
-                d = i;
+                closestDistance = distance;
             }
         }
         return result;

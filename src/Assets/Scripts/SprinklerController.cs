@@ -41,7 +41,7 @@ public class SprinklerController : MonoBehaviour
         triggerSprinkler.enabled = false;
 
         sprinklerButton = GameManager.instance.individualSprinklerGUI.Find("SprinkleButton").GetComponent<Button>();
-        sprinklerButton.onClick.AddListener(SpinklerButtonHandler);
+        sprinklerButton.onClick.AddListener(SprinklerButtonHandler);
         GameManager.instance.fieldsController.TrailerUnpluged += TrailerUnplugedHandler;
         GameManager.instance.fieldsController.TrailerPluged += () => {
             StopParticles();
@@ -76,11 +76,11 @@ public class SprinklerController : MonoBehaviour
     {
         if (sprinklerAnimator.GetBool(SPRINKLE_ANIM_STATE))
         {
-            SpinklerButtonHandler();
+            SprinklerButtonHandler();
         }
     }
 
-    void SpinklerButtonHandler()
+    void SprinklerButtonHandler()
     {
         sprinklerAnimator.SetBool(SPRINKLE_ANIM_STATE, !sprinklerAnimator.GetBool(SPRINKLE_ANIM_STATE));
         StartCoroutine(SetTrigger());

@@ -7,16 +7,16 @@ public class SliderKostil : MonoBehaviour
     // Use this for initialization
     void OnEnable()
     {
-        var obj = transform.FindChild("Fill Area");
+        var fillArea = transform.FindChild("Fill Area");
         Slider slider = GetComponent<Slider>();
         slider.onValueChanged.AddListener((val) => {
             if(val < 0.02f)
             {
-                obj.gameObject.SetActive(false);
+                fillArea.gameObject.SetActive(false);
             }
             else
             {
-                obj.gameObject.SetActive(true);
+                fillArea.gameObject.SetActive(true);
             }
         });
     }

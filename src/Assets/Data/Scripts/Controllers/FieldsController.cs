@@ -71,14 +71,14 @@ public class FieldsController : MonoBehaviour
     public void SetAllCellsTo(string fieldName, FieldState fieldState, Agriculture agriculture= Agriculture.Wheat)
     {
         var field = farmFields.First(i => i.fieldInfo.fieldName == fieldName);
-        var allCellsFromFirstField = field.fieldCells;
+        var allCellsFromField = field.fieldCells;
         FieldCell fieldCell;
 
-        for (var rows = 0; rows < allCellsFromFirstField.GetLength(0); rows++)
+        for (var rows = 0; rows < allCellsFromField.GetLength(0); rows++)
         {
-            for (var cols = 0; cols < allCellsFromFirstField.GetLength(1); cols++)
+            for (var cols = 0; cols < allCellsFromField.GetLength(1); cols++)
             {
-                fieldCell = allCellsFromFirstField[rows, cols];
+                fieldCell = allCellsFromField[rows, cols];
                 fieldCell.ChooseSeed(agriculture);
                 fieldCell.ChangeStateTo(fieldState);
             }
@@ -298,9 +298,9 @@ public class FieldsController : MonoBehaviour
         }
     }
 
-    void TurnAntiSpaceCollider(TraktorInstrument instrument, bool b)
+    void TurnAntiSpaceCollider(TraktorInstrument instrument, bool enable)
     {
-        instrument.transform.Find("AnitSpaceCollider").GetComponent<BoxCollider>().enabled = b;
+        instrument.transform.Find("AnitSpaceCollider").GetComponent<BoxCollider>().enabled = enable;
     }
 
     System.Collections.IEnumerator MakeInstrumentNotKinematic(Rigidbody instrumentRigidbody)
