@@ -460,7 +460,7 @@ public class TaskController : MonoBehaviour {
 		}
         else if (currentTask.actionRequired == ItemType.GoHomeWithTrailer)
         {
-            StartCoroutine(SpawnCarAndTrilerNearShop());
+            StartCoroutine(SpawnCarAndTrailerNearShop());
             UseArrow();
             ItemIncremented += (ItemType c) => {
                 if (_goHomeWithTrailer >= currentTask.quantityActionRequired)
@@ -519,7 +519,7 @@ public class TaskController : MonoBehaviour {
 		GameManager.instance.fieldsController.UnplugOrPlugSpecialInstrument(GameManager.instance.fieldsController.GetInstrumentOfType(TraktorInstrumentType.Bandit750_Container));
 	}
 
-	IEnumerator SpawnCarAndTrilerNearShop()
+	IEnumerator SpawnCarAndTrailerNearShop()
 	{
 		yield return null;
 		GameManager.instance.fieldsController.UnplugOrPlugSpecialInstrument(GameManager.instance.fieldsController.GetInstrumentOfType(TraktorInstrumentType.Seeder));

@@ -71,10 +71,10 @@ public class FreeRideTaskController : MonoBehaviour
         {
             SetInactiveAfterSubtask(CurrentTask);
             CurrentTaskGiver.ResetTask();
-            CarType playerCartype = PlayerData.instance.GetCurrentCar().type;
+            CarType playerCarType = PlayerData.instance.GetCurrentCar().type;
             foreach (var tg in taskGivers)
             {
-                if (tg.task.carType == playerCartype)
+                if (tg.task.carType == playerCarType)
                 {
                     tg.gameObject.SetActive(true);
                 }

@@ -36,7 +36,7 @@ public class TrailerZoneChecker : MonoBehaviour
         FieldsController_TrailerUnpluged();
     }
 
-    System.Collections.IEnumerator FirstCheck()
+    IEnumerator FirstCheck()
     {
         yield return null;
         yield return null;
